@@ -16,6 +16,7 @@ using System.Reflection;
 using System.Web;
 using System.Timers;
 using SuperSocket.SocketBase.Config;
+using CloseReason = SuperSocket.SocketBase.CloseReason;
 
 namespace invoice_directprint
 {

@@ -21,7 +21,7 @@ namespace invoice_directprint
 		string _license_url = "https://account.license.example/unpitu_auth.php";
 		string _license_cancel_url = "https://account.license.example/unpitu_cancel.php";
 		string _cert_file_url = "https://account.license.example/download_private_key.php";
-		string _cert_local_host = "local.directprint.example";
+		internal const string _cert_local_host = "local.directprint.example";
 
 		//証明書のチェック
 		private static bool RemoteCertificateValidationCallback( object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors )
