@@ -234,7 +234,7 @@ namespace invoice_directprint
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "frmSetting";
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "設定";
             this.Load += new System.EventHandler(this.frmSetting_Load);
             this.ResumeLayout(false);

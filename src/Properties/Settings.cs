@@ -7,6 +7,17 @@ namespace invoice_directprint.Properties
     {
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
+        // Mono は既定値のままの設定を空の値で保存する（次の起動で文字列の既定値が消える）ため、
+        // 保存前に値を入れ直して既定値も書き出す
+        public override void Save()
+        {
+            foreach (SettingsPropertyValue value in PropertyValues)
+            {
+                value.PropertyValue = value.PropertyValue;
+            }
+            base.Save();
+        }
+
         [UserScopedSetting, DefaultSettingValue("False")]
         public bool IsUpgrade { get { return (bool)this["IsUpgrade"]; } set { this["IsUpgrade"] = value; } }
 

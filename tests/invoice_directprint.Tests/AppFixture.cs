@@ -20,12 +20,10 @@ namespace invoice_directprint.Tests
             // 更新サーバーに新しい版を置き、更新時はダイアログを出す設定にする
             string xml_path = Path.Combine(Environment.GetEnvironmentVariable("DIRECTPRINT_UPDATES"), "directprint", "release", "client_version.xml");
             File.WriteAllText(xml_path, File.ReadAllText(xml_path).Replace("<version>1.0.0.0</version>", "<version>99.0.0.0</version>"));
-            // テストホストの設定は既定値から始め、Mono の Upgrade（設定ファイルに既定値がないと値を空にする）は済んだことにする。
-            // ライセンスファイルは毎回なしで始める
+            // 設定は既定値から始め、ライセンスファイルは毎回なしで始める
             string cert_path = Path.Combine(Path.GetTempPath(), "directprint-test-cert.dat");
             File.Delete(cert_path);
             Properties.Settings.Default.Reset();
-            Properties.Settings.Default.IsUpgrade = true;
             Properties.Settings.Default.cert_file_path = cert_path;
             Properties.Settings.Default.show_autoupdate_dialog = true;
             Properties.Settings.Default.Save();
