@@ -67,7 +67,6 @@ namespace AutoUpdaterDotNET
             var later = new Button { Text = "後で", Left = 250, Top = 56 };
             update.Click += (s, e) =>
             {
-                form.Close();
                 if (DownloadUpdate(args))
                 {
                     Application.Exit();

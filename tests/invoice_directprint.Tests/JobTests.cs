@@ -48,7 +48,7 @@ namespace invoice_directprint.Tests
         [Fact]
         public void print_prints_every_page_saves_copy_and_replies_success()
         {
-            string printed_folder = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+            string printed_folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "PDF");
             string[] before = Directory.Exists(printed_folder) ? Directory.GetFiles(printed_folder) : new string[0];
             string save_folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(save_folder);
