@@ -26,37 +26,33 @@ namespace AutoUpdaterDotNET
         public delegate void CheckForUpdateEventHandler(UpdateInfoEventArgs args);
         public static event CheckForUpdateEventHandler CheckForUpdateEvent;
 
-        // 確認は裏で行い、結果は呼び出し元（画面）のスレッドに返す
+        // Mono の TLS は最初の接続が別スレッドと重なると証明書の検証に失敗し続けるため、確認は呼び出したスレッドで行い、
+        // 結果は呼び出し元の処理が済んでから画面のスレッドに返す
         public static void Start(string url, Assembly assembly)
         {
-            SynchronizationContext context = SynchronizationContext.Current;
-            Version installed = assembly.GetName().Version;
-            new Thread(() =>
+            var args = new UpdateInfoEventArgs();
+            try
             {
-                var args = new UpdateInfoEventArgs();
-                try
+                XElement item = XDocument.Parse(new WebClient().DownloadString(url)).Root;
+                args.CurrentVersion = (string)item.Element("version");
+                args.DownloadURL = (string)item.Element("url");
+                args.IsUpdateAvailable = new Version(args.CurrentVersion) > assembly.GetName().Version;
+            }
+            catch (Exception)
+            {
+                // 確認できないときは更新なし
+            }
+            SynchronizationContext.Current.Post((state) =>
+            {
+                if (CheckForUpdateEvent != null)
                 {
-                    XElement item = XDocument.Parse(new WebClient().DownloadString(url)).Root;
-                    args.CurrentVersion = (string)item.Element("version");
-                    args.DownloadURL = (string)item.Element("url");
-                    args.IsUpdateAvailable = new Version(args.CurrentVersion) > installed;
+                    CheckForUpdateEvent(args);
                 }
-                catch (Exception)
+                else if (args.IsUpdateAvailable)
                 {
-                    // 確認できないときは更新なし
+                    ShowUpdateForm(args);
                 }
-                context.Post((state) =>
-                {
-                    if (CheckForUpdateEvent != null)
-                    {
-                        CheckForUpdateEvent(args);
-                    }
-                    else if (args.IsUpdateAvailable)
-                    {
-                        ShowUpdateForm(args);
-                    }
-                }, null);
-            }) { IsBackground = true }.Start();
+            }, null);
         }
 
         public static void ShowUpdateForm(UpdateInfoEventArgs args)

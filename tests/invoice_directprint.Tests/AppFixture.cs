@@ -14,6 +14,7 @@ namespace invoice_directprint.Tests
     public class AppFixture : IDisposable
     {
         public AppServer frm;
+        private readonly Thread thread;
 
         public AppFixture()
         {
@@ -28,7 +29,7 @@ namespace invoice_directprint.Tests
             Properties.Settings.Default.show_autoupdate_dialog = true;
             Properties.Settings.Default.Save();
 
-            var thread = new Thread(() => typeof(AppServer).Assembly.EntryPoint.Invoke(null, null));
+            thread = new Thread(() => typeof(AppServer).Assembly.EntryPoint.Invoke(null, null));
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;
             thread.Start();
@@ -40,7 +41,8 @@ namespace invoice_directprint.Tests
 
         public void Dispose()
         {
-            frm.BeginInvoke(new MethodInvoker(Application.Exit));
+            frm.Invoke(new MethodInvoker(Application.Exit));
+            thread.Join(30 * 1000);
         }
 
         public static void wait(Func<bool> condition, int seconds)

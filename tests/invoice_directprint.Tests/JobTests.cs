@@ -180,7 +180,18 @@ namespace invoice_directprint.Tests
         public void newer_version_reaches_handler_and_opens_update_dialog()
         {
             // 起動時の確認（ハンドラーなし）で1つ、表示10秒後の AppServer のハンドラーが画面を出してもう1つ
-            AppFixture.wait(() => app.ui(() => app.frm.Visible && Application.OpenForms.Cast<Form>().Count((f) => f.Name == "UpdateForm") >= 2), 40);
+            // （Mono は画面を出すときにウィンドウを作り直すため、その間の Invoke は失敗する）
+            AppFixture.wait(() =>
+            {
+                try
+                {
+                    return app.ui(() => app.frm.Visible && Application.OpenForms.Cast<Form>().Count((f) => f.Name == "UpdateForm") >= 2);
+                }
+                catch (InvalidOperationException)
+                {
+                    return false;
+                }
+            }, 40);
         }
     }
 }
