@@ -53,12 +53,13 @@ namespace invoice_directprint.Tests
             string save_folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(save_folder);
             Properties.Settings.Default.data_save_folder = save_folder;
+            byte[] pdf = AppFixture.make_pdf(2);
             var received = new BlockingCollection<string>();
             try
             {
                 using (var ws = app.connect(received))
                 {
-                    ws.Send(print_request(Convert.ToBase64String(AppFixture.make_pdf(2))));
+                    ws.Send(print_request(Convert.ToBase64String(pdf)));
                     Assert.Equal("{\"command\":\"success\",\"message\":\"\"}", take(received));
                 }
             }
@@ -66,7 +67,7 @@ namespace invoice_directprint.Tests
             {
                 Properties.Settings.Default.data_save_folder = "";
             }
-            Assert.Equal(AppFixture.make_pdf(2), File.ReadAllBytes(Directory.GetFiles(save_folder).Single()));
+            Assert.Equal(pdf, File.ReadAllBytes(Directory.GetFiles(save_folder).Single()));
 
             // cups-pdf の出力が2ページになる
             AppFixture.wait(() =>
