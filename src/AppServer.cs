@@ -72,7 +72,10 @@ namespace invoice_directprint
                 AutoUpdaterDotNET.AutoUpdater.InstallationPath = di.Parent.FullName;
             }
 
-            AutoUpdaterDotNET.AutoUpdater.Start(client_version_url, Assembly.GetExecutingAssembly());
+            if (Properties.Settings.Default.do_autoupdate == true)
+            {
+                AutoUpdaterDotNET.AutoUpdater.Start(client_version_url, Assembly.GetExecutingAssembly());
+            }
 
             // バージョン取得
             Version v = Assembly.GetExecutingAssembly().GetName().Version;
@@ -292,6 +295,13 @@ namespace invoice_directprint
         {
             RootConfig rootConfig = new RootConfig();
 
+            // リトライ時は前に開始したサーバーを止めてから作り直す
+            if (server != null && server.State == ServerState.Running)
+            {
+                server.Stop();
+                add_log("サーバー停止");
+            }
+
             server = new WebSocketServer();
             server.Setup(rootConfig, serverConfig);
 
@@ -299,7 +309,11 @@ namespace invoice_directprint
             server.NewMessageReceived += HandleServerNewMessageReceived;
             server.SessionClosed += HandleServerSessionClosed;
 
-            server.Start();
+            // ポート使用中などで開始できない場合はエラー
+            if (!server.Start())
+            {
+                throw new Exception("サーバーを開始できません。ポート:" + serverConfig.Port);
+            }
             add_log("サーバー開始");
 
             set_ui_status(EnmUiStatus.Running);
@@ -333,7 +347,21 @@ namespace invoice_directprint
 
         private static void HandleServerNewSessionConnected(WebSocketSession session)
         {
-            frm.session_ary.Add(session.SessionID, session);
+            // 許可していないWebページ（オリジン）からの接続は切断する
+            if (!string.IsNullOrEmpty(session.Origin) && !Properties.Settings.Default.allow_origin.Split(' ').Contains(session.Origin))
+            {
+                session.Close();
+                frm.Invoke(new MethodInvoker(() =>
+                {
+                    add_log("接続拒否:" + session.Origin);
+                }));
+                return;
+            }
+
+            lock (frm.session_ary)
+            {
+                frm.session_ary.Add(session.SessionID, session);
+            }
             frm.Invoke(new MethodInvoker(() =>
             {
                 add_log(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), "接続");
@@ -385,7 +413,10 @@ namespace invoice_directprint
         {
             if(frm != null)
             {
-                frm.session_ary.Remove(session.SessionID);
+                lock (frm.session_ary)
+                {
+                    frm.session_ary.Remove(session.SessionID);
+                }
 
                 frm.Invoke(new MethodInvoker(() =>
                 {

@@ -57,7 +57,7 @@ namespace invoice_directprint
 			if(Directory.Exists(Properties.Settings.Default.data_save_folder))
 			{
 				//ファイル名
-				string file_name = DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf";
+				string file_name = DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".pdf";
 				using (var file_stream = new FileStream(Path.Combine(Properties.Settings.Default.data_save_folder, file_name), FileMode.CreateNew))
 				{
 					stream.CopyTo(file_stream);
@@ -182,6 +182,8 @@ namespace invoice_directprint
 			{
 				documentToPrint.Print();
 			}
+
+			pdfDoc.Dispose();
 		}
 	}
 }

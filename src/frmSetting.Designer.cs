@@ -35,6 +35,8 @@ namespace invoice_directprint
             this.btnLicense = new System.Windows.Forms.Button();
             this.btnLicenseCancel = new System.Windows.Forms.Button();
             this.btnHosts = new System.Windows.Forms.Button();
+            this.lblAllowOrigin = new System.Windows.Forms.Label();
+            this.txtAllowOrigin = new System.Windows.Forms.TextBox();
             this.btnOK = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
             this.SuspendLayout();
@@ -185,9 +187,22 @@ namespace invoice_directprint
             this.btnHosts.Text = "Hosts設定";
             this.btnHosts.Click += new System.EventHandler(this.btnHosts_Click);
             // 
+            // lblAllowOrigin
+            // 
+            this.lblAllowOrigin.Location = new System.Drawing.Point(12, 333);
+            this.lblAllowOrigin.AutoSize = true;
+            this.lblAllowOrigin.Name = "lblAllowOrigin";
+            this.lblAllowOrigin.Text = "接続を許可するページ";
+            // 
+            // txtAllowOrigin
+            // 
+            this.txtAllowOrigin.Location = new System.Drawing.Point(150, 330);
+            this.txtAllowOrigin.Name = "txtAllowOrigin";
+            this.txtAllowOrigin.Size = new System.Drawing.Size(252, 19);
+            // 
             // btnOK
             // 
-            this.btnOK.Location = new System.Drawing.Point(246, 330);
+            this.btnOK.Location = new System.Drawing.Point(246, 364);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(75, 24);
             this.btnOK.Text = "OK";
@@ -195,7 +210,7 @@ namespace invoice_directprint
             // 
             // btnCancel
             // 
-            this.btnCancel.Location = new System.Drawing.Point(327, 330);
+            this.btnCancel.Location = new System.Drawing.Point(327, 364);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(75, 24);
             this.btnCancel.Text = "キャンセル";
@@ -207,9 +222,11 @@ namespace invoice_directprint
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.CancelButton = this.btnCancel;
-            this.ClientSize = new System.Drawing.Size(414, 366);
+            this.ClientSize = new System.Drawing.Size(414, 400);
             this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnOK);
+            this.Controls.Add(this.txtAllowOrigin);
+            this.Controls.Add(this.lblAllowOrigin);
             this.Controls.Add(this.btnHosts);
             this.Controls.Add(this.btnLicenseCancel);
             this.Controls.Add(this.btnLicense);
@@ -261,6 +278,8 @@ namespace invoice_directprint
         private System.Windows.Forms.Button btnLicense;
         private System.Windows.Forms.Button btnLicenseCancel;
         private System.Windows.Forms.Button btnHosts;
+        private System.Windows.Forms.Label lblAllowOrigin;
+        private System.Windows.Forms.TextBox txtAllowOrigin;
         private System.Windows.Forms.Button btnOK;
         private System.Windows.Forms.Button btnCancel;
     }

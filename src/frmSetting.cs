@@ -38,6 +38,7 @@ namespace invoice_directprint
             chkDoAutoupdate.Checked = Properties.Settings.Default.do_autoupdate;
             chkShowAutoupdateDialog.Checked = Properties.Settings.Default.show_autoupdate_dialog;
             txtLicenseKey.Text = Properties.Settings.Default.license_key;
+            txtAllowOrigin.Text = Properties.Settings.Default.allow_origin;
         }
 
         private void btnOK_Click(object sender, EventArgs e)
@@ -51,6 +52,7 @@ namespace invoice_directprint
             Properties.Settings.Default.show_dialog = chkShowDialog.Checked;
             Properties.Settings.Default.do_autoupdate = chkDoAutoupdate.Checked;
             Properties.Settings.Default.show_autoupdate_dialog = chkShowAutoupdateDialog.Checked;
+            Properties.Settings.Default.allow_origin = txtAllowOrigin.Text;
             Properties.Settings.Default.Save();
 
             DialogResult = DialogResult.OK;

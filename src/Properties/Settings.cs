@@ -51,6 +51,10 @@ namespace invoice_directprint.Properties
         [UserScopedSetting, DefaultSettingValue("")]
         public string license_key { get { return (string)this["license_key"]; } set { this["license_key"] = value; } }
 
+        // 接続を許可するWebページのオリジン（空白区切り）
+        [UserScopedSetting, DefaultSettingValue("")]
+        public string allow_origin { get { return (string)this["allow_origin"]; } set { this["allow_origin"] = value; } }
+
         [UserScopedSetting, DefaultSettingValue("cert.dat")]
         public string cert_file_path { get { return (string)this["cert_file_path"]; } set { this["cert_file_path"] = value; } }
     }

@@ -8,10 +8,11 @@ using System.Runtime.InteropServices;
 
 namespace PdfiumViewer
 {
-    public class PdfDocument
+    public class PdfDocument : IDisposable
     {
         [DllImport("pdfium")] private static extern void FPDF_InitLibrary();
         [DllImport("pdfium")] private static extern IntPtr FPDF_LoadMemDocument(IntPtr data, int size, string password);
+        [DllImport("pdfium")] private static extern void FPDF_CloseDocument(IntPtr document);
         [DllImport("pdfium")] private static extern int FPDF_GetPageCount(IntPtr document);
         [DllImport("pdfium")] private static extern int FPDF_GetPageSizeByIndex(IntPtr document, int index, out double width, out double height);
         [DllImport("pdfium")] private static extern IntPtr FPDF_LoadPage(IntPtr document, int index);
@@ -87,6 +88,12 @@ namespace PdfiumViewer
                 image.UnlockBits(bits);
             }
             return image;
+        }
+
+        public void Dispose()
+        {
+            FPDF_CloseDocument(document);
+            Marshal.FreeHGlobal(data);
         }
     }
 }

@@ -10,9 +10,17 @@ namespace SuperSocket.WebSocket
     {
         internal Behavior behavior;
 
+        // 接続してきたページのオリジン（Origin ヘッダー。ない場合は null）
+        public string Origin { get; internal set; }
+
         public override void Send(string message)
         {
             behavior.send(message);
+        }
+
+        public void Close()
+        {
+            behavior.close();
         }
     }
 
@@ -26,9 +34,15 @@ namespace SuperSocket.WebSocket
             Send(message);
         }
 
+        internal void close()
+        {
+            Sessions.CloseSession(ID);
+        }
+
         protected override void OnOpen()
         {
             session.SessionID = ID;
+            session.Origin = Context.Origin;
             session.behavior = this;
             server.NewSessionConnected?.Invoke(session);
         }
@@ -61,9 +75,17 @@ namespace SuperSocket.WebSocket
             return true;
         }
 
+        // SuperSocket と同じく、開始できない（ポート使用中など）ときは false を返す
         public bool Start()
         {
-            server.Start();
+            try
+            {
+                server.Start();
+            }
+            catch (System.InvalidOperationException)
+            {
+                return false;
+            }
             State = ServerState.Running;
             return true;
         }

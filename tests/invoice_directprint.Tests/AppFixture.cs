@@ -85,9 +85,11 @@ namespace invoice_directprint.Tests
             return fs;
         }
 
-        public WebSocketSharp.WebSocket connect(BlockingCollection<string> received)
+        // origin: ブラウザーのページからの接続として送る Origin ヘッダー
+        public WebSocketSharp.WebSocket connect(BlockingCollection<string> received, string origin = null)
         {
             var ws = new WebSocketSharp.WebSocket("ws://127.0.0.1:" + Properties.Settings.Default.port + "/");
+            ws.Origin = origin;
             ws.OnMessage += (s, e) => received.Add(e.Data);
             ws.Connect();
             return ws;

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -42,6 +45,28 @@ namespace invoice_directprint.Tests
             using (var ws = app.connect(new BlockingCollection<string>()))
             {
                 Assert.True(ws.IsAlive);
+            }
+        }
+
+        [Fact]
+        public void start_fails_when_port_is_in_use()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            MethodInfo setup_server = typeof(AppServer).GetMethod("setup_server", BindingFlags.Instance | BindingFlags.NonPublic);
+            int log_count = AppServer.log_ary.Count;
+            Properties.Settings.Default.port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => app.ui(() => setup_server.Invoke(app.frm, null)));
+                Assert.DoesNotContain(app.ui(() => AppServer.log_ary.Skip(log_count).ToList()), (line) => line.EndsWith("] サーバー開始"));
+            }
+            finally
+            {
+                // 元のポートでサーバーを開始し直す
+                listener.Stop();
+                Properties.Settings.Default.port = 8080;
+                app.ui(() => setup_server.Invoke(app.frm, null));
             }
         }
 
@@ -97,6 +122,30 @@ namespace invoice_directprint.Tests
                 }
                 ws.Send(print_request(Convert.ToBase64String(AppFixture.make_pdf(1))));
                 Assert.Equal("success", JsonConvert.DeserializeObject<MessageData>(take(received)).command);
+            }
+        }
+
+        [Fact]
+        public void print_is_refused_from_page_not_allowed()
+        {
+            Properties.Settings.Default.allow_origin = "https://shop.example";
+            var received = new BlockingCollection<string>();
+            try
+            {
+                // 許可していないページからの接続はサーバーが切断する
+                using (var ws = app.connect(received, "https://other.example"))
+                {
+                    AppFixture.wait(() => !ws.IsAlive, 10);
+                }
+                using (var ws = app.connect(received, "https://shop.example"))
+                {
+                    ws.Send(print_request(Convert.ToBase64String(AppFixture.make_pdf(1))));
+                    Assert.Equal("success", JsonConvert.DeserializeObject<MessageData>(take(received)).command);
+                }
+            }
+            finally
+            {
+                Properties.Settings.Default.allow_origin = "";
             }
         }
 
