@@ -55,6 +55,7 @@ namespace invoice_directprint.Tests
             listener.Start();
             MethodInfo setup_server = typeof(AppServer).GetMethod("setup_server", BindingFlags.Instance | BindingFlags.NonPublic);
             int log_count = AppServer.log_ary.Count;
+            int port = Properties.Settings.Default.port;
             Properties.Settings.Default.port = ((IPEndPoint)listener.LocalEndpoint).Port;
             try
             {
@@ -65,7 +66,7 @@ namespace invoice_directprint.Tests
             {
                 // 元のポートでサーバーを開始し直す
                 listener.Stop();
-                Properties.Settings.Default.port = 8080;
+                Properties.Settings.Default.port = port;
                 app.ui(() => setup_server.Invoke(app.frm, null));
             }
         }
