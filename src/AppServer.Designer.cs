@@ -112,7 +112,7 @@ namespace invoice_directprint
             this.Name = "AppServer";
             this.ShowInTaskbar = false;
             this.Text = "送り状自動印刷";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.AppServer_Load);
             this.Shown += new System.EventHandler(this.AppServer_Shown);
             this.SizeChanged += new System.EventHandler(this.AppServer_SizeChanged);
             ((System.ComponentModel.ISupportInitialize)(this.pictGreen)).EndInit();

@@ -61,7 +61,7 @@ namespace invoice_directprint
             InitializeComponent();
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void AppServer_Load(object sender, EventArgs e)
         {
             frm = this;
 
