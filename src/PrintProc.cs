@@ -161,8 +161,8 @@ namespace invoice_directprint
 			//印刷終了時
 			documentToPrint.EndPrint += (sender, pd_e) =>
 				{
-					string json_small = JsonConvert.SerializeObject(new MessageData { command = "success", message = "" });
-					((AppSession<WebSocketSession, IWebSocketFragment>)session).Send(json_small);
+					string result = JsonConvert.SerializeObject(new MessageData { command = "success", message = "" });
+					session.Send(result);
 				};
 
 			//プリンタの選択(プリンター設定)
