@@ -108,8 +108,8 @@ namespace invoice_directprint
 										float text_width = g.MeasureString(text, font).Width;
 										float text_height = font.GetHeight(g);
 
-										float zoom_width = (float)widthPixel / text_width * 0.9f;
-										float zoom_height = (float)heightPixel / text_height * 0.9f;
+										float zoom_width = widthPixel / text_width * 0.9f;
+										float zoom_height = heightPixel / text_height * 0.9f;
 										if(zoom_width > zoom_height)
 										{
 											zoom_text = zoom_height;
