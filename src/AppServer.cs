@@ -381,13 +381,13 @@ namespace invoice_directprint
                         add_log("print_start");
 
                         PdfData pdf_data = JsonConvert.DeserializeObject<PdfData>(message_data.message);
-                        var b64 = Convert.FromBase64String(pdf_data.pdf_data);
+                        var pdf_byte = Convert.FromBase64String(pdf_data.pdf_data);
 
                         PrintProc pp = new PrintProcPdf(Properties.Settings.Default.printer_name_1, session, frm._is_licensed);
                         pp.scale = Properties.Settings.Default.pdf_scale;
                         pp.top = Properties.Settings.Default.pdf_top;
                         pp.left = Properties.Settings.Default.pdf_left;
-                        using (Stream stream = new MemoryStream(b64))
+                        using (Stream stream = new MemoryStream(pdf_byte))
                         {
                             // 印刷要求
                             pp.print(stream, pdf_data);
