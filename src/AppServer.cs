@@ -533,7 +533,7 @@ namespace invoice_directprint
                 t.Interval = 10 * 1000;
                 t.SynchronizingObject = this;
                 t.AutoReset = false;
-                t.Elapsed += (z, x) =>
+                t.Elapsed += (t_s, t_e) =>
                 {
                     // 自動更新開始
                     AutoUpdaterDotNET.AutoUpdater.AppTitle = "送り状自動印刷";
