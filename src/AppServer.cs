@@ -368,11 +368,11 @@ namespace invoice_directprint
             }));
         }
 
-        private static void HandleServerNewMessageReceived(WebSocketSession session, string e)
+        private static void HandleServerNewMessageReceived(WebSocketSession session, string message)
         {
             frm.Invoke(new MethodInvoker(() =>
             {
-                var message_data = JsonConvert.DeserializeObject<MessageData>(e);
+                var message_data = JsonConvert.DeserializeObject<MessageData>(message);
 
                 if(message_data.command == "print_ehiden3")
                 {
