@@ -267,11 +267,7 @@ namespace invoice_directprint
                         continue;
                     }
 
-                    if (server_ssl != null && server_ssl.State == ServerState.Running)
-                    {
-                        server_ssl.Stop();
-                        add_log("サーバー停止");
-                    }
+                    stop_server(server_ssl);
                     throw;
                 }
                 break;
@@ -296,11 +292,7 @@ namespace invoice_directprint
             RootConfig rootConfig = new RootConfig();
 
             // リトライ時は前に開始したサーバーを止めてから作り直す
-            if (server != null && server.State == ServerState.Running)
-            {
-                server.Stop();
-                add_log("サーバー停止");
-            }
+            stop_server(server);
 
             server = new WebSocketServer();
             server.Setup(rootConfig, serverConfig);
@@ -317,6 +309,16 @@ namespace invoice_directprint
             add_log("サーバー開始");
 
             set_ui_status(EnmUiStatus.Running);
+        }
+
+        // 開始しているサーバーを止める
+        private void stop_server(WebSocketServer server)
+        {
+            if (server != null && server.State == ServerState.Running)
+            {
+                server.Stop();
+                add_log("サーバー停止");
+            }
         }
 
         public static void add_log(string time, string log)
